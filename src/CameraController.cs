@@ -60,7 +60,7 @@ namespace WelneDor.BitPit
         /// Overlapping shakes do not add up; each axis and the duration take the larger of the
         /// current and new values.
         /// </summary>
-        public static void Shake(Vector3 s, float t)
+        public static void Shake(Vector3 s, float t = 1f)
 		{
 			Instance.s = Vector3.Max(Instance.s, s);
 			Instance.t = Mathf.Max(Instance.t, t);
