@@ -300,13 +300,13 @@ namespace WelneDor.BitPit.Host
                 new Spawner.ScoreSpawnIntervals { Score = int.MaxValue, Interval = new Vector2(0.5f, 1.2f) }
             };
 
-            GameObject floor = Sprite("Base", 0, -6);
-            Base ground = floor.AddComponent<Base>();
+            // The floor stays; the base sinks from the line of the floor's first row and crushes it.
+            Base ground = Sprite("Base", 0, -5).AddComponent<Base>();
             ground.SinkSpeeds = new[] { new Vector2(100, 0.1f), new Vector2(500, 0.15f), new Vector2(int.MaxValue, 0.2f) };
             ground.BlockCountMod = new Vector2(0.5f, 2f);
             for (int i = 0; i < 30; i++)
             {
-                GameObject start = Sprite("Starting Block", -14.5f + i, 0, floor.transform, "block");
+                GameObject start = Sprite("Starting Block", -14.5f + i, -6, null, "block");
                 start.layer = BlocksLayer;
                 Box(start, 1f, 1f);
                 start.AddComponent<StartingBlock>();

@@ -52,7 +52,7 @@ namespace WelneDor.BitPit
             Score.text = MasterController.Score + string.Empty;
 
             // Input is read only while the question is visible, so hiding it ends voting.
-            if(Question.gameObject.activeSelf)
+            if(Question.gameObject.activeInHierarchy)
             {
                 if(InputController.GlobalControls.Join.WasPressed)
                 {

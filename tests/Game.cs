@@ -65,6 +65,8 @@ namespace WelneDor.BitPit.Tests
         {
             for (int n = 1; n <= 4; n++)
                 Session.Do("unplug " + n);
+            foreach (KeyCode key in Enum.GetValues(typeof(KeyCode)))
+                Session.Do("up " + key);
             Assert.DoesNotContain("error:", Output.ToString());
         }
     }
