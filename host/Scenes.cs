@@ -289,8 +289,8 @@ namespace WelneDor.BitPit.Host
             Transform zigzag = BlockPrefab<ZigZagBlock>("ZigZag Block", 0, explosion);
             spawner.ScoreBlockProbabilities = new List<Spawner.ScoreBlockProbability>
             {
-                Tier(50, normal, 1f),
-                Tier(300, normal, 6f, fake, 1f, bomb, 1f, spike, 1f),
+                Tier(20, normal, 1f),
+                Tier(100, normal, 6f, fake, 1f, bomb, 1f, spike, 1f, zigzag, 1f),
                 Tier(int.MaxValue, normal, 4f, fake, 1f, bomb, 1f, orbit, 1f, spike, 1f, zigzag, 1f)
             };
             spawner.Intervals = new List<Spawner.ScoreSpawnIntervals>

@@ -20,13 +20,24 @@ namespace WelneDor.BitPit
 		public AnimationCurve Ease;
 
 		private bool dying;
+		private bool landed;
+		private float moveTimer;
+		private float direction;
+		private float fromX;
+		private float toX;
+		private float transition;
+		private float transitionSpeed;
 
 		/// <summary>
-		/// The dying flag is reset here because pooled instances are reused.
+		/// The dying flag is reset here because pooled instances are reused, and so is the zigzag.
 		/// </summary>
 		private void OnSpawned()
 		{
 			dying = false;
+			landed = false;
+			moveTimer = Random.Range(Interval.x, Interval.y);
+			direction = Random.value >= 0.5f ? 1f : -1f;
+			transition = 1f;
 			MasterAudio.PlaySoundAndForget(SpawnSound);
 		}
 		private void OnDespawned()
@@ -34,8 +45,34 @@ namespace WelneDor.BitPit
 			Spawner.Instance.SpawnedBlocks.Remove(this);
 		}
 		
+		/// <summary>
+		/// Until it has landed, steps one column sideways every Interval seconds, alternating
+		/// direction. Only X is moved here; BlockMover keeps Y.
+		/// </summary>
 		private void Update()
 		{
+			if(transition < 1f)
+			{
+				// TransitionSpeed is in columns per second, and a step is one column.
+				transition = Mathf.Min(1f, transition + transitionSpeed * Time.deltaTime);
+				// The step ends exactly on the column, whatever the curve gives at 1.
+				X = transition == 1f ? toX : Mathf.Lerp(fromX, toX, Ease.Evaluate(transition));
+				return;
+			}
+
+			if(landed)
+				return;
+
+			moveTimer = Mathf.Max(0f, moveTimer - Time.deltaTime);
+			if(moveTimer == 0f)
+			{
+				fromX = X;
+				toX = X + direction;
+				direction = -direction;
+				transitionSpeed = Random.Range(TransitionSpeed.x, TransitionSpeed.y);
+				transition = 0f;
+				moveTimer = Random.Range(Interval.x, Interval.y);
+			}
 		}
 
 		public override void Kill(GameObject source)
@@ -57,6 +94,7 @@ namespace WelneDor.BitPit
 
 		public override void Landed()
 		{
+			landed = true;
 			MasterAudio.PlaySoundAndForget(LandedSound);
 		}
 	}

@@ -61,13 +61,15 @@ namespace WelneDor.BitPit.Tests
             return UnityEngine.Object.FindObjectOfType<T>();
         }
 
+        /// <summary>Checks that nothing failed, then lets go of every key and pad, as a new process would start.</summary>
         public void Dispose()
         {
+            string output = Output.ToString();
             for (int n = 1; n <= 4; n++)
                 Session.Do("unplug " + n);
             foreach (KeyCode key in Enum.GetValues(typeof(KeyCode)))
                 Session.Do("up " + key);
-            Assert.DoesNotContain("error:", Output.ToString());
+            Assert.DoesNotContain("error:", output);
         }
     }
 }

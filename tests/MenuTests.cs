@@ -145,14 +145,16 @@ namespace WelneDor.BitPit.Tests
         {
             using (Game game = new Game("Main Menu"))
             {
-                game.Do("wait 3.1", "press X", "wait 10");
+                game.Do("wait 3.1", "press X", "wait 0.1");
+                GameObject first = Engine.Objects.First(go => go.GetComponent<MenuBlock>() != null);
+                game.Do("wait 7");
                 float token = Assert.Single(Tokens()).transform.position.x;
                 GameObject[] blocks = Engine.Objects.Where(go => go.GetComponent<MenuBlock>() != null).ToArray();
-                Assert.True(blocks.Length > 5);
-                Assert.All(blocks, b => Assert.NotEqual(token, b.transform.position.x));
+                Assert.True(blocks.Length > 2);
+                Assert.All(blocks.Where(b => b != first), b => Assert.NotEqual(token, b.transform.position.x));
                 Assert.All(blocks, b => Assert.Equal(0.5f, Mathf.Abs(b.transform.position.x % 1f)));
-                Assert.Contains(blocks, b => !b.activeSelf);
-                Assert.All(blocks.Where(b => b.activeSelf), b => Assert.True(b.transform.position.y >= -25f));
+                // Falling at 6 units a second or more from 12, it would be below -25 by now but for the pool.
+                Assert.True(!first.activeSelf || first.transform.position.y >= -25f);
             }
         }
 

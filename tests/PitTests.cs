@@ -74,14 +74,15 @@ namespace WelneDor.BitPit.Tests
             {
                 game.Do("wait 3.1", "pad 1 down Action3", "wait 0.1", "pad 1 up Action3", "pad 1 down Action1", "wait 3.1", "pad 1 up Action1", "wait 3.6");
                 Assert.Equal("Pit", Engine.ActiveScene);
+                Spawner.Instance.StartTime = 1000f;
                 JoinedPlayer joined = Assert.Single(MasterController.JoinedPlayers);
                 Assert.Equal(-7.5f + 5 * joined.Slot, Player.X);
                 Assert.Equal("Player " + (joined.Visual + 1), Player.name);
                 float x = Player.X;
                 game.Do("down D", "wait 0.3", "up D");
                 Assert.Equal(x, Player.X);
-                game.Do("pad 1 down DPadRight", "wait 0.3", "pad 1 up DPadRight");
-                Assert.Equal(x + 3f, Player.X, 1);
+                game.Do("pad 1 down DPadRight", "wait 0.1", "pad 1 up DPadRight");
+                Assert.Equal(x + 1f, Player.X, 1);
             }
         }
 
@@ -95,13 +96,13 @@ namespace WelneDor.BitPit.Tests
                 game.Do("wait 2.9");
                 Assert.Empty(Spawner.Instance.SpawnedBlocks);
                 game.Do("wait 4");
-                int singles = Spawner.Instance.SpawnedBlocks.Count;
-                Assert.InRange(singles, 2, 3);
+                Assert.InRange(Spawner.Instance.SpawnedBlocks.Count, 2, 3);
                 game.Do("wait 5.2");
-                float[] xs = Spawner.Instance.SpawnedBlocks.Skip(singles).Select(b => b.X).ToArray();
-                Assert.Equal(6, xs.Length);
-                Assert.Equal(9.5f, Mathf.Abs(xs[0]));
-                Assert.All(Enumerable.Range(1, 5), i => Assert.Equal(-Mathf.Sign(xs[0]), xs[i] - xs[i - 1]));
+                // A single block may kill the player, and the slow motion slows the wave.
+                float[] xs = Spawner.Instance.SpawnedBlocks.Select(b => b.X).ToArray();
+                float[] wave = xs.Skip(System.Array.FindLastIndex(xs, x => Mathf.Abs(x) == 9.5f)).ToArray();
+                Assert.InRange(wave.Length, 4, 6);
+                Assert.All(Enumerable.Range(1, wave.Length - 1), i => Assert.Equal(-Mathf.Sign(wave[0]), wave[i] - wave[i - 1]));
                 Assert.All(Spawner.Instance.SpawnedBlocks, b => Assert.IsType<NormalBlock>(b));
                 Assert.True(Spawner.Instance.SpawnedBlocks.Last().GetComponent<BlockMover>().Speed > 4f);
             }

@@ -106,8 +106,16 @@ namespace InControl
             devices.Remove(device);
             if (active == device)
                 active = InputDevice.Null;
-            if (OnDeviceDetached != null)
-                OnDeviceDetached(device);
+            try
+            {
+                if (OnDeviceDetached != null)
+                    OnDeviceDetached(device);
+            }
+            catch (Exception e)
+            {
+                // As the engine does, a handler's error is printed and the detach goes on.
+                Engine.Output.WriteLine("error: " + e);
+            }
         }
     }
 

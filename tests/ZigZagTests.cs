@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using System.Linq;
+using DarkTonic.MasterAudio;
+using UnityEngine;
+using Xunit;
+
+namespace WelneDor.BitPit.Tests
+{
+    public class ZigZagTests
+    {
+        [Fact]
+        public void AZigZagBlockStepsAColumnAtATimeWhileItFallsAndDiesAtAWall()
+        {
+            using (Game game = PitTests.QuietPit())
+            {
+                ZigZagBlock block = PitTests.Drop<ZigZagBlock>(0.5f, 8f);
+                List<float> xs = new List<float>();
+                for (int i = 0; i < 120; i++)
+                {
+                    game.Do("wait 0.0167");
+                    xs.Add(block.X);
+                }
+                Assert.All(xs, x => Assert.InRange(x, -0.5f, 1.5f));
+                Assert.Contains(xs, x => x == -0.5f || x == 1.5f);
+                Assert.Contains(xs, x => x != 0.5f && Mathf.Abs(x % 1f) != 0.5f);
+                game.Do("wait 1");
+                float landed = block.X;
+                Assert.Equal(0.5f, Mathf.Abs(landed % 1f));
+                Assert.Equal(-5f, block.Y);
+                game.Do("wait 2");
+                Assert.Equal(landed, block.X);
+
+                bool died = false;
+                for (int i = 0; i < 20 && !died; i++)
+                {
+                    block = PitTests.Drop<ZigZagBlock>(9.5f, 5f);
+                    game.Do("wait 1.2");
+                    died = !block.gameObject.activeSelf;
+                    if (!died)
+                    {
+                        Assert.InRange(block.X, 8.5f, 9.5f);
+                        block.Kill(null);
+                    }
+                }
+                Assert.True(died);
+                Assert.Contains("ZigZag Break", MasterAudio.Played);
+                Assert.Equal(0, MasterController.Score);
+            }
+        }
+    }
+}
