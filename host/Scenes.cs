@@ -446,7 +446,24 @@ namespace WelneDor.BitPit.Host
             return Engine.MakePrefab(go).transform;
         }
 
+        /// <summary>The one short example of the older floor and block pair: three blocks on the floor's line, two above it.</summary>
         private static void Lite()
+        {
+            Sprite("Lite Base", 0, -2).AddComponent<BitPitLite.Base>();
+            float[,] blocks = { { -1.5f, -2 }, { -0.5f, -2 }, { 0.5f, -2 }, { -0.5f, -1 }, { 0.5f, 0 } };
+            for (int i = 0; i < blocks.GetLength(0); i++)
+            {
+                GameObject block = Sprite("Lite Block", blocks[i, 0], blocks[i, 1], null, "block");
+                Box(block, 1f, 1f);
+                block.AddComponent<LiteBlock>();
+            }
+        }
+    }
+
+    /// <summary>The Lite floor's caller hands in its blocks: this is the smallest kind of them.</summary>
+    public class LiteBlock : BitPitLite.Block
+    {
+        public override void FirstContact()
         {
         }
     }

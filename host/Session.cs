@@ -121,7 +121,8 @@ namespace WelneDor.BitPit.Host
                 return;
             InputManager.DetachDevice(pads[n - 1]);
             pads[n - 1] = null;
-            Imports.Pads[n - 1].Connected = false;
+            // Unplugged, the device stops its motors and forgets its state.
+            Imports.Pads[n - 1] = new Imports.Pad();
             output.WriteLine("pad " + n + " unplugged");
         }
 
