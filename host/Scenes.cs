@@ -212,7 +212,7 @@ namespace WelneDor.BitPit.Host
             menu.MenuMusic = "Menu Music";
             menu.PlaySound = "Play";
 
-            PlayerTokenController tokens = Make("Player Tokens", 0, 0).AddComponent<PlayerTokenController>();
+            PlayerTokenController tokens = Make("Token Controller", 0, 0).AddComponent<PlayerTokenController>();
             ParticleSystem explosion = Effect("Token Explosion", 1f);
             tokens.TokenPrefabs = new Transform[4];
             tokens.SpawnPoints = new Transform[4];

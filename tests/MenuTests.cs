@@ -246,6 +246,12 @@ namespace WelneDor.BitPit.Tests
                 game.Do("up H", "wait 0.1");
                 Assert.False(Game.One("Help Panel").activeInHierarchy);
             }
+            using (Game game = new Game("Main Menu"))
+            {
+                Game.Find<Help>().url = "file:///nowhere/credits.txt";
+                game.Do("wait 0.1");
+                Assert.Equal("BIT PIT", Game.Text("Credits"));
+            }
         }
     }
 

@@ -245,6 +245,8 @@ namespace WelneDor.BitPit.Tests
                 game.Do("wait 1.5");
                 Base.Instance.SinkSpeeds = new[] { new Vector2(int.MaxValue, 1f) };
                 game.Do("wait 0.5");
+                // Two blocks in a pit of 20 columns with room for 4 each: 2/80 of the way from 0.5 to 2.
+                Assert.Equal(0.5375f, Base.Instance.BlocksMod, 4);
                 Assert.InRange(Game.One("Base").transform.position.y, -5.9f, -5.1f);
                 game.Do("wait 1");
                 Assert.False(lower.gameObject.activeSelf);

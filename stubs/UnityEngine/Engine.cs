@@ -144,7 +144,7 @@ namespace UnityEngine
                 LoadScene(switchTo);
         }
 
-        private static bool Live(Behaviour b)
+        internal static bool Live(Behaviour b)
         {
             return !b.destroyed && b.enabled && b.gameObject.activeInHierarchy;
         }
@@ -265,27 +265,26 @@ namespace UnityEngine
             GameObject go = o as GameObject;
             if (go == null)
             {
-                Component c = (Component)o;
-                if (c is MonoBehaviour && ((MonoBehaviour)c).awoken)
-                    Send((MonoBehaviour)c, "OnDestroy", null);
-                c.destroyed = true;
-                c.gameObject.components.Remove(c);
-                Unregister(c);
+                Remove((Component)o);
+                ((Component)o).gameObject.components.Remove((Component)o);
                 return;
             }
             foreach (Transform child in go.transform.children.ToArray())
                 DestroyNow(child.gameObject);
             foreach (Component c in go.components)
-            {
-                if (c is MonoBehaviour && ((MonoBehaviour)c).awoken)
-                    Send((MonoBehaviour)c, "OnDestroy", null);
-                c.destroyed = true;
-                Unregister(c);
-            }
+                Remove(c);
             go.destroyed = true;
             objects.Remove(go);
             if (go.transform.parent != null && !go.transform.parent.destroyed)
                 go.transform.parent.children.Remove(go.transform);
+        }
+
+        private static void Remove(Component c)
+        {
+            if (c is MonoBehaviour && ((MonoBehaviour)c).awoken)
+                Send((MonoBehaviour)c, "OnDestroy", null);
+            c.destroyed = true;
+            Unregister(c);
         }
 
         /// <summary>

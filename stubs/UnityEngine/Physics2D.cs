@@ -15,7 +15,7 @@ namespace UnityEngine
             return !isTrigger && Live && (layerMask & (1 << gameObject.layer)) != 0;
         }
 
-        internal bool Live { get { return !destroyed && enabled && gameObject.activeInHierarchy; } }
+        internal bool Live { get { return Engine.Live(this); } }
     }
 
     public class BoxCollider2D : Collider2D
