@@ -143,7 +143,7 @@ namespace InControl
     public class PlayerAction
     {
         private readonly PlayerActionSet owner;
-        private readonly List<Key> keys = new List<Key>();
+        private readonly List<KeyCode> keys = new List<KeyCode>();
         private readonly List<InputControlType> controls = new List<InputControlType>();
 
         public string Name { get; private set; }
@@ -154,7 +154,8 @@ namespace InControl
             this.owner = owner;
         }
 
-        public void AddDefaultBinding(Key key) { keys.Add(key); }
+        /// <summary>A Key is the stand-in keyboard's KeyCode of the same name, Key0 to Key9 being Alpha0 to Alpha9.</summary>
+        public void AddDefaultBinding(Key key) { keys.Add((KeyCode)Enum.Parse(typeof(KeyCode), key.ToString().Replace("Key", "Alpha"))); }
         public void AddDefaultBinding(InputControlType control) { controls.Add(control); }
 
         public bool IsPressed { get { return Read(false); } }
@@ -165,9 +166,8 @@ namespace InControl
         {
             if (!owner.Reads)
                 return false;
-            foreach (Key key in keys)
+            foreach (KeyCode code in keys)
             {
-                KeyCode code = (KeyCode)Enum.Parse(typeof(KeyCode), key.ToString().Replace("Key", "Alpha"));
                 bool down = previous ? (Input.GetKey(code) && !Input.GetKeyDown(code)) || Input.GetKeyUp(code) : Input.GetKey(code);
                 if (down)
                 {
