@@ -38,7 +38,6 @@ namespace InControl
             this.before = before;
         }
 
-        public bool IsPressed { get { return now(); } }
         public bool WasPressed { get { return now() && !before(); } }
     }
 
@@ -146,11 +145,8 @@ namespace InControl
         private readonly List<KeyCode> keys = new List<KeyCode>();
         private readonly List<InputControlType> controls = new List<InputControlType>();
 
-        public string Name { get; private set; }
-
         internal PlayerAction(string name, PlayerActionSet owner)
         {
-            Name = name;
             this.owner = owner;
         }
 

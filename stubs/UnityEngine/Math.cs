@@ -198,7 +198,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random random = new System.Random();
+        private static readonly System.Random random = new System.Random();
 
         public static float value { get { return (float)random.NextDouble(); } }
 
@@ -207,7 +207,5 @@ namespace UnityEngine
 
         /// <summary>From min to max - 1; min when max is not above it.</summary>
         public static int Range(int min, int max) { return max <= min ? min : random.Next(min, max); }
-
-        public static void InitState(int seed) { random = new System.Random(seed); }
     }
 }

@@ -135,7 +135,7 @@ namespace UnityEngine
     }
 
     /// <summary>Translation-only hierarchy: a child's position is its parent's plus its local position.</summary>
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
         private Transform parentTransform;
@@ -190,8 +190,6 @@ namespace UnityEngine
                     return child;
             return null;
         }
-
-        public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
     }
 
     public class RectTransform : Transform

@@ -34,10 +34,7 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider;
-        public Vector2 point;
         public float distance;
-
-        public Transform transform { get { return collider == null ? null : collider.transform; } }
     }
 
     /// <summary>
@@ -117,7 +114,7 @@ namespace UnityEngine
                 float enter = 0f, exit = distance;
                 if (!Slab(origin.x, dir.x, min.x, max.x, ref enter, ref exit) || !Slab(origin.y, dir.y, min.y, max.y, ref enter, ref exit))
                     continue;
-                hits.Add(new RaycastHit2D { collider = c, distance = enter, point = origin + dir * enter });
+                hits.Add(new RaycastHit2D { collider = c, distance = enter });
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits;
