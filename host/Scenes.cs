@@ -130,7 +130,7 @@ namespace WelneDor.BitPit.Host
             Help help = Ui<Help>("Help", 0, 0, canvas);
             help.Panel = Ui<Image>("Help Panel", 0, 0, canvas, false).gameObject;
             help.Settings = Label("Settings", -200, 0, help.Panel.transform, string.Empty);
-            help.Credits = Label("Credits", 200, 0, help.Panel.transform, "BIT PIT");
+            help.Credits = Label("Credits", 200, 0, help.Panel.transform, "A pit game by WelneDor.");
             help.Highlight = "yellow";
             help.url = DataUrl("credits.txt");
 

@@ -20,6 +20,7 @@ namespace WelneDor.BitPit.Tests
     {
         public readonly StringWriter Output = new StringWriter();
         public readonly string PrefsFile;
+        private readonly TempFile ownPrefs;
 
         public Game(string scene, string prefsFile = null)
         {
@@ -27,7 +28,7 @@ namespace WelneDor.BitPit.Tests
                 foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                     if (!f.IsLiteral && !f.IsInitOnly && !type.ContainsGenericParameters)
                         f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-            PrefsFile = prefsFile ?? Path.GetTempFileName();
+            PrefsFile = prefsFile ?? (ownPrefs = new TempFile()).Path;
             Session = new Session(Output, PrefsFile);
             Assert.True(Session.Start(scene));
         }
@@ -61,7 +62,7 @@ namespace WelneDor.BitPit.Tests
             return UnityEngine.Object.FindObjectOfType<T>();
         }
 
-        /// <summary>Checks that nothing failed, then lets go of every key and pad, as a new process would start.</summary>
+        /// <summary>Checks that nothing failed, then lets go of every key and pad, as a new process would start, and deletes its own prefs file.</summary>
         public void Dispose()
         {
             string output = Output.ToString();
@@ -69,7 +70,20 @@ namespace WelneDor.BitPit.Tests
                 Session.Do("unplug " + n);
             foreach (KeyCode key in Enum.GetValues(typeof(KeyCode)))
                 Session.Do("up " + key);
+            if (ownPrefs != null)
+                ownPrefs.Dispose();
             Assert.DoesNotContain("error:", output);
+        }
+    }
+
+    /// <summary>A file in the temp folder, deleted when the test that made it ends.</summary>
+    public sealed class TempFile : IDisposable
+    {
+        public readonly string Path = System.IO.Path.GetTempFileName();
+
+        public void Dispose()
+        {
+            File.Delete(Path);
         }
     }
 }

@@ -149,7 +149,7 @@ namespace WelneDor.BitPit.Tests
                 GameObject first = Engine.Objects.First(go => go.GetComponent<MenuBlock>() != null);
                 game.Do("wait 7");
                 float token = Assert.Single(Tokens()).transform.position.x;
-                GameObject[] blocks = Engine.Objects.Where(go => go.GetComponent<MenuBlock>() != null).ToArray();
+                GameObject[] blocks = Engine.Objects.Where(go => go.activeSelf && go.GetComponent<MenuBlock>() != null).ToArray();
                 Assert.True(blocks.Length > 2);
                 Assert.All(blocks.Where(b => b != first), b => Assert.NotEqual(token, b.transform.position.x));
                 Assert.All(blocks, b => Assert.Equal(0.5f, Mathf.Abs(b.transform.position.x % 1f)));
@@ -185,7 +185,8 @@ namespace WelneDor.BitPit.Tests
         [Fact]
         public void MenuShowsTheSavedHighScoreWithItsRemarkAndAnOldSaveIsWiped()
         {
-            string prefs = Path.GetTempFileName();
+            using TempFile temp = new TempFile();
+            string prefs = temp.Path;
             File.WriteAllText(prefs, "V2 Ran\t1\nHighscore\t120\n");
             using (new Game("Main Menu", prefs).Do("wait 0.2"))
             {
@@ -203,10 +204,10 @@ namespace WelneDor.BitPit.Tests
         [Fact]
         public void NumberKeysChangeTheOptionsWhichAreSavedAndLoadedAtTheNextStart()
         {
-            string prefs;
-            using (Game game = new Game("Main Menu"))
+            using TempFile temp = new TempFile();
+            string prefs = temp.Path;
+            using (Game game = new Game("Main Menu", prefs))
             {
-                prefs = game.PrefsFile;
                 game.Do("press Alpha1", "press Alpha1", "press Alpha4", "press Alpha5", "press Alpha7", "press Alpha8", "press Alpha8", "press Alpha9", "wait 0.1");
                 Assert.Equal(0.8f, MasterAudio.BusVolumes["Sfx"], 3);
                 Assert.Equal(1f, MasterAudio.BusVolumes["Music"]);
@@ -242,7 +243,7 @@ namespace WelneDor.BitPit.Tests
                 Assert.True(Game.One("Help Panel").activeInHierarchy);
                 Assert.Contains("Sfx Volume: <color=yellow>1.0</color>", Game.Text("Settings"));
                 Assert.Contains("Resolution: <color=yellow>1920x1080</color>", Game.Text("Settings"));
-                Assert.StartsWith("BIT PIT\nA game by WelneDor.", Game.Text("Credits"));
+                Assert.StartsWith("A pit game of falling blocks, by WelneDor.\n", Game.Text("Credits"));
                 game.Do("up H", "wait 0.1");
                 Assert.False(Game.One("Help Panel").activeInHierarchy);
             }
@@ -250,7 +251,7 @@ namespace WelneDor.BitPit.Tests
             {
                 Game.Find<Help>().url = "file:///nowhere/credits.txt";
                 game.Do("wait 0.1");
-                Assert.Equal("BIT PIT", Game.Text("Credits"));
+                Assert.Equal("A pit game by WelneDor.", Game.Text("Credits"));
             }
         }
     }

@@ -286,7 +286,7 @@ namespace WelneDor.BitPit.Tests
                 Spawner.Instance.StartTime = 1000f;
                 game.Do("wait 3.02");
                 Assert.Equal(1, MasterController.Score);
-                Transform particle = Assert.Single(Engine.Objects.Where(o => o.activeSelf && o.GetComponent<ScoreParticle>() != null)).transform;
+                Transform particle = Assert.Single(Engine.Objects, o => o.activeSelf && o.GetComponent<ScoreParticle>() != null).transform;
                 Assert.Equal("+1", particle.Find("Text").GetComponent<UnityEngine.UI.Text>().text);
                 game.Do("wait 10.2");
                 Assert.InRange(Engine.Objects.Count(o => o.GetComponent<ScoreParticle>() != null), 1, 2);
@@ -305,7 +305,8 @@ namespace WelneDor.BitPit.Tests
         [Fact]
         public void TheEndScreenShowsTheScoreItsRemarkAndFromTheThirdGameAVoteTakenOnce()
         {
-            string prefs = Path.GetTempFileName();
+            using TempFile temp = new TempFile();
+            string prefs = temp.Path;
             File.WriteAllText(prefs, "V2 Ran\t1\nHighscore\t5\nGames Played\t1\n");
             using (Game game = QuietPit(prefs))
             {

@@ -33,6 +33,7 @@ namespace WelneDor.BitPit.Tests
                 bool died = false;
                 for (int i = 0; i < 20 && !died; i++)
                 {
+                    MasterAudio.Played.Clear();
                     block = PitTests.Drop<ZigZagBlock>(9.5f, 5f);
                     game.Do("wait 1.2");
                     died = !block.gameObject.activeSelf;
