@@ -48,7 +48,7 @@ namespace InControl
         internal HashSet<InputControlType> previous = new HashSet<InputControlType>();
         internal readonly HashSet<InputControlType> next = new HashSet<InputControlType>();
 
-        public static readonly InputDevice Null = new InputDevice("None");
+        internal static readonly InputDevice Null = new InputDevice("None");
 
         public string Name;
         public float Vibration;
@@ -130,7 +130,7 @@ namespace InControl
 
         protected PlayerTwoAxisAction CreateTwoAxisPlayerAction(PlayerAction negativeX, PlayerAction positiveX, PlayerAction negativeY, PlayerAction positiveY)
         {
-            return new PlayerTwoAxisAction { Left = negativeX, Right = positiveX, Down = negativeY, Up = positiveY };
+            return new PlayerTwoAxisAction();
         }
 
         public void Destroy() { destroyed = true; }
@@ -188,10 +188,6 @@ namespace InControl
 
     public class PlayerTwoAxisAction
     {
-        public PlayerAction Left;
-        public PlayerAction Right;
-        public PlayerAction Down;
-        public PlayerAction Up;
     }
 
     /// <summary>The UI input module: holds the actions that InputController hands it.</summary>

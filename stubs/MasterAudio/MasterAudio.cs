@@ -1,5 +1,5 @@
 // Stand-in for the MasterAudio package (DarkTonic.MasterAudio): no sound device here, so it keeps
-// the groups played since the host last looked, which groups still sound, and the bus volumes.
+// the groups played since the host last looked and the bus volumes; stopping and fading do nothing.
 using System;
 using System.Collections.Generic;
 
@@ -13,7 +13,6 @@ namespace DarkTonic.MasterAudio
     public static class MasterAudio
     {
         public static readonly List<string> Played = new List<string>();
-        public static readonly HashSet<string> Playing = new HashSet<string>();
         public static readonly Dictionary<string, float> BusVolumes = new Dictionary<string, float>();
 
         public static void PlaySoundAndForget(string group)
@@ -21,11 +20,10 @@ namespace DarkTonic.MasterAudio
             if (string.IsNullOrEmpty(group))
                 return;
             Played.Add(group);
-            Playing.Add(group);
         }
 
-        public static void StopAllOfSound(string group) { Playing.Remove(group); }
-        public static void FadeOutAllOfSound(string group, float fadeTime = 0f) { Playing.Remove(group); }
+        public static void StopAllOfSound(string group) { }
+        public static void FadeOutAllOfSound(string group, float fadeTime = 0f) { }
         public static void SetBusVolumeByName(string bus, float volume) { BusVolumes[bus] = volume; }
     }
 }

@@ -32,7 +32,7 @@ namespace PathologicalGames
                 despawned.Remove(instance);
             else
             {
-                instance = Instantiate(prefab);
+                instance = Engine.Instantiate(prefab);
                 prefabOf[instance] = prefab;
             }
             instance.position = position;

@@ -30,7 +30,7 @@ namespace UnityEngine
         public static float SceneTime { get; private set; }
         public static bool QuitRequested { get; set; }
         /// <summary>Runs at the start of each frame, before the game reads its input.</summary>
-        public static event Action InputPhase;
+        internal static event Action InputPhase;
 
         public static IEnumerable<GameObject> Objects { get { return objects.ToArray(); } }
 
@@ -88,6 +88,9 @@ namespace UnityEngine
         /// <summary>Runs one frame.</summary>
         public static void Step()
         {
+            // Only the routines waiting when the frame begins resume in it, as in Unity: one
+            // started during this frame has already run to its first yield.
+            Coroutine[] waiting = coroutines.ToArray();
             if (InputPhase != null)
                 InputPhase();
             Time.unscaledDeltaTime = FrameTime;
@@ -111,7 +114,7 @@ namespace UnityEngine
                 if (b.started && Live(b))
                     Send(b, "Update", null);
 
-            foreach (Coroutine c in coroutines.ToArray())
+            foreach (Coroutine c in waiting)
             {
                 if (c.owner.destroyed || !c.owner.gameObject.activeInHierarchy)
                 {

@@ -27,11 +27,6 @@ namespace UnityEngine
 
         public static void Destroy(Object o) { Engine.Destroy(o); }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return Engine.Instantiate(original);
-        }
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             T clone = Engine.Instantiate(original);
@@ -56,7 +51,6 @@ namespace UnityEngine
 
         public int layer;
         public Transform transform { get; private set; }
-        public GameObject gameObject { get { return this; } }
 
         public GameObject(string name, params Type[] components) : this(name, Array.IndexOf(components, typeof(RectTransform)) >= 0, true)
         {
@@ -102,7 +96,7 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
-        public Component AddComponent(Type type)
+        private Component AddComponent(Type type)
         {
             Component c = (Component)Activator.CreateInstance(type);
             c.gameObject = this;
@@ -113,7 +107,7 @@ namespace UnityEngine
         }
 
         /// <summary>Calls the named method on every behaviour of this object and its children.</summary>
-        public void BroadcastMessage(string methodName)
+        internal void BroadcastMessage(string methodName)
         {
             foreach (Component c in components.ToArray())
                 if (c is MonoBehaviour)
@@ -131,7 +125,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 
-        internal Component Copy() { return (Component)MemberwiseClone(); }
+        internal virtual Component Copy() { return (Component)MemberwiseClone(); }
     }
 
     /// <summary>Translation-only hierarchy: a child's position is its parent's plus its local position.</summary>
@@ -146,11 +140,7 @@ namespace UnityEngine
 
         public override Transform transform { get { return this; } }
 
-        public Transform parent
-        {
-            get { return parentTransform; }
-            set { SetParent(value); }
-        }
+        internal Transform parent { get { return parentTransform; } }
 
         public void SetParent(Transform value, bool worldPositionStays = true)
         {

@@ -34,7 +34,7 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider;
-        public float distance;
+        internal float distance;
     }
 
     /// <summary>

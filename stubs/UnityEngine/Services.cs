@@ -1,5 +1,5 @@
 // Engine stand-in (UnityEngine): time, keyboard, screen, settings, downloads and logging, and the
-// plain stand-ins for rendering, animation and audio, which keep what they are given.
+// plain stand-ins for rendering, animation and audio, which keep what is read back.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -43,10 +43,10 @@ namespace UnityEngine
                 next.Remove(key);
         }
 
-        public static bool anyKey { get { return held.Count > 0; } }
-        public static bool GetKey(KeyCode key) { return held.Contains(key); }
+        internal static bool anyKey { get { return held.Count > 0; } }
+        internal static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return held.Contains(key) && !previous.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return !held.Contains(key) && previous.Contains(key); }
+        internal static bool GetKeyUp(KeyCode key) { return !held.Contains(key) && previous.Contains(key); }
     }
 
     public struct Resolution
@@ -93,7 +93,7 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, string> values = new Dictionary<string, string>();
 
-        public static string File { get; private set; }
+        private static string File;
 
         public static void Load(string file)
         {
@@ -172,7 +172,7 @@ namespace UnityEngine
             }
         }
 
-        public bool isDone { get { return download.IsCompleted; } }
+        internal bool isDone { get { return download.IsCompleted; } }
         public string text { get { return download.Status == TaskStatus.RanToCompletion ? download.Result : string.Empty; } }
 
         public string error
@@ -190,7 +190,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) { Engine.Output.WriteLine("log: " + message); }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }
 
@@ -225,10 +224,17 @@ namespace UnityEngine
         public Rect rect = new Rect(0, 0, 1, 1);
     }
 
-    /// <summary>Keeps the parameters and the last trigger set on it.</summary>
+    /// <summary>Keeps the parameters and the last trigger set on it; a clone keeps its own.</summary>
     public class Animator : Behaviour
     {
-        public readonly Dictionary<string, object> Parameters = new Dictionary<string, object>();
+        public Dictionary<string, object> Parameters = new Dictionary<string, object>();
+
+        internal override Component Copy()
+        {
+            Animator copy = (Animator)base.Copy();
+            copy.Parameters = new Dictionary<string, object>(Parameters);
+            return copy;
+        }
 
         public void SetTrigger(string name) { Parameters[name] = true; }
         public void SetFloat(string name, float value) { Parameters[name] = value; }
@@ -240,11 +246,8 @@ namespace UnityEngine.Audio
 {
     public class AudioMixer : Object
     {
-        public readonly Dictionary<string, float> Values = new Dictionary<string, float>();
-
         public bool SetFloat(string name, float value)
         {
-            Values[name] = value;
             return true;
         }
     }
@@ -292,8 +295,6 @@ namespace UnityEngine.UI
 {
     public class Graphic : MonoBehaviour
     {
-        public Color color = Color.white;
-
         public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
 

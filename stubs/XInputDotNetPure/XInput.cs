@@ -50,7 +50,7 @@ namespace XInputDotNetPure
 
     public static class Imports
     {
-        public const uint NotConnected = 1167;
+        private const uint NotConnected = 1167;
 
         public class Pad
         {
