@@ -141,6 +141,20 @@ namespace WelneDor.BitPit.Host
             return canvas;
         }
 
+        /// <summary>The slow motion's clock; every scene that the Pit can leave to holds one, so time comes back to its pace.</summary>
+        private static void TimeControl()
+        {
+            TimeController time = Make("Time", 0, 0).AddComponent<TimeController>();
+            time.SlowmoEase = Linear();
+            time.Mixer = new UnityEngine.Audio.AudioMixer();
+        }
+
+        /// <summary>A player slot's column centre, inside the narrowest pit (half width 6).</summary>
+        private static float SlotX(int slot)
+        {
+            return -4.5f + 3 * slot;
+        }
+
         private static ScoreRemark Remark(ScoreRemark.ScoreType type, Text text)
         {
             ScoreRemark remark = text.gameObject.AddComponent<ScoreRemark>();
@@ -157,7 +171,7 @@ namespace WelneDor.BitPit.Host
 
         private static void Intro()
         {
-            Common(null);
+            Common("Menu Music");
             GameObject intro = Sprite("Intro", 0, 0);
             GameObject intro2 = Sprite("Intro2", 0, 0);
             intro2.SetActive(false);
@@ -184,6 +198,7 @@ namespace WelneDor.BitPit.Host
             Pool("Blocks");
             Pool("Particles");
             Pool("Player Tokens");
+            TimeControl();
 
             MenuController menu = Make("Menu", 0, 0).AddComponent<MenuController>();
             menu.LeftPitWall = Sprite("Left Wall", -10.5f, 0, null, "wall").transform;
@@ -230,7 +245,7 @@ namespace WelneDor.BitPit.Host
                 pt.UnjoinSound = "Unjoin";
                 pt.ExplosionSound = "Explosion";
                 tokens.TokenPrefabs[i] = Engine.MakePrefab(token).transform;
-                tokens.SpawnPoints[i] = Make("Token Spawn " + (i + 1), -7.5f + 5 * i, -6).transform;
+                tokens.SpawnPoints[i] = Make("Token Spawn " + (i + 1), SlotX(i), -6).transform;
             }
             menu.TokenController = tokens;
 
@@ -250,10 +265,7 @@ namespace WelneDor.BitPit.Host
             Pool("Blocks");
             Pool("Particles");
             Pool("Other");
-
-            TimeController time = Make("Time", 0, 0).AddComponent<TimeController>();
-            time.SlowmoEase = Linear();
-            time.Mixer = new UnityEngine.Audio.AudioMixer();
+            TimeControl();
 
             Transform left = Sprite("Left Wall", -10.5f, 0, null, "wall").transform;
             Transform right = Sprite("Right Wall", 10.5f, 0, null, "wall").transform;
@@ -270,7 +282,7 @@ namespace WelneDor.BitPit.Host
             ParticleSystem explosion = Effect("Explosion", 1f);
             for (int i = 0; i < 4; i++)
             {
-                pit.PlayerSpawns[i] = Make("Player Spawn " + (i + 1), -7.5f + 5 * i, -3).transform;
+                pit.PlayerSpawns[i] = Make("Player Spawn " + (i + 1), SlotX(i), -3).transform;
                 pit.PlayerPrefabs[i] = PlayerPrefab(i, explosion);
             }
             GameObject particle = Make("Score Particle", 0, 0);

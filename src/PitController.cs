@@ -24,7 +24,7 @@ namespace WelneDor.BitPit
         public List<Player> Players { get; private set; }
 
         /// <summary>
-        /// Players only leave this list through unjoining, so the game ends when none remain.
+        /// Players leave this list when they die or unjoin, so the game ends when none remain.
         /// </summary>
         public bool GameOver { get { return Players.Count == 0; } }
 
@@ -102,7 +102,8 @@ namespace WelneDor.BitPit
         {
             // Get and kill the player with the driver slot equal to the slot param
             Player p = Players.Find(pl => pl.Driver.Slot == slot);
-            p.Kill();
+            if (p)
+                p.Kill();
             Players.Remove(p);
         }
 

@@ -27,6 +27,7 @@ namespace WelneDor.BitPit
 		private float toX;
 		private float transition;
 		private float transitionSpeed;
+		private BlockMover mover;
 
 		/// <summary>
 		/// The dying flag is reset here because pooled instances are reused, and so is the zigzag.
@@ -45,9 +46,14 @@ namespace WelneDor.BitPit
 			Spawner.Instance.SpawnedBlocks.Remove(this);
 		}
 		
+		private void Awake()
+		{
+			mover = GetComponent<BlockMover>();
+		}
+
 		/// <summary>
 		/// Until it has landed, steps one column sideways every Interval seconds, alternating
-		/// direction. Only X is moved here; BlockMover keeps Y.
+		/// direction, into a free cell only. Only X is moved here; BlockMover keeps Y.
 		/// </summary>
 		private void Update()
 		{
@@ -66,13 +72,29 @@ namespace WelneDor.BitPit
 			moveTimer = Mathf.Max(0f, moveTimer - Time.deltaTime);
 			if(moveTimer == 0f)
 			{
-				fromX = X;
-				toX = X + direction;
-				direction = -direction;
 				transitionSpeed = Random.Range(TransitionSpeed.x, TransitionSpeed.y);
-				transition = 0f;
 				moveTimer = Random.Range(Interval.x, Interval.y);
+				// A taken cell turns the block back; with both sides taken it waits.
+				if(!IsFree(direction))
+					direction = -direction;
+				if(IsFree(direction))
+				{
+					fromX = X;
+					toX = X + direction;
+					direction = -direction;
+					transition = 0f;
+				}
 			}
+		}
+
+		/// <summary>
+		/// True when no block lies in the cell on that side, down to where this block falls
+		/// during the step.
+		/// </summary>
+		private bool IsFree(float side)
+		{
+			float fall = mover.Speed / transitionSpeed;
+			return Physics2D.OverlapAreaAll(new Vector2(X + side - 0.4f, Y + 0.4f), new Vector2(X + side + 0.4f, Y - 0.4f - fall), mover.Blocks).Length == 0;
 		}
 
 		public override void Kill(GameObject source)
@@ -95,6 +117,10 @@ namespace WelneDor.BitPit
 		public override void Landed()
 		{
 			landed = true;
+			// A step under way ends at once, on the column whose centre is nearer.
+			if(transition < 1f)
+				X = Mathf.Abs(X - fromX) < Mathf.Abs(X - toX) ? fromX : toX;
+			transition = 1f;
 			MasterAudio.PlaySoundAndForget(LandedSound);
 		}
 	}

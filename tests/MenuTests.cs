@@ -20,6 +20,7 @@ namespace WelneDor.BitPit.Tests
                 Assert.True(Game.One("Intro2").activeSelf);
                 Assert.Equal("logo 2", Game.One("Logo").GetComponent<SpriteRenderer>().sprite.name);
                 Assert.Contains("Intro Sting", MasterAudio.Played);
+                Assert.True(MasterAudio.Played.Contains("Menu Music") || MasterAudio.Played.Contains("Gag Music"));
                 Assert.Equal("Intro", Engine.ActiveScene);
                 game.Do("wait 2");
                 Assert.Equal("Main Menu", Engine.ActiveScene);
@@ -55,7 +56,7 @@ namespace WelneDor.BitPit.Tests
                 JoinedPlayer player = Assert.Single(MasterController.JoinedPlayers);
                 Assert.Null(player.Controls.Device);
                 GameObject token = Assert.Single(Tokens());
-                Assert.Equal(-7.5f + 5 * player.Slot, token.transform.position.x);
+                Assert.Equal(-4.5f + 3 * player.Slot, token.transform.position.x);
                 Assert.Equal("player " + (player.Visual + 1), token.transform.Find("Visual").Find("Sprite").GetComponent<SpriteRenderer>().sprite.name);
 
                 game.Do("press C", "wait 0.5");
@@ -133,10 +134,14 @@ namespace WelneDor.BitPit.Tests
                     game.Do("press Q", "wait 0.05");
                 Assert.Equal(6, MasterController.PitHalfWidth);
                 Assert.Equal(-6.5f, Game.One("Left Wall").transform.position.x);
+                game.Do("press X", "pad 1 down Action3", "wait 0.1", "pad 2 down Action3", "wait 0.1", "pad 3 down Action3", "wait 0.1");
+                Assert.Equal(4, Tokens().Length);
+                Assert.All(Tokens(), t => Assert.InRange(t.transform.position.x, -6f, 6f));
 
                 UnityEngine.SceneManagement.SceneManager.LoadScene("Pit");
                 game.Do("wait 0.1");
                 Assert.Equal(6.5f, Game.One("Right Wall").transform.position.x);
+                Assert.Equal(4, PitController.Instance.Players.Count);
             }
         }
 

@@ -38,7 +38,7 @@ namespace WelneDor.BitPit.Tests
             {
                 Player player = Assert.Single(PitController.Instance.Players);
                 Assert.Equal("Player 1", player.name);
-                Assert.Equal(-7.5f, player.X);
+                Assert.Equal(-4.5f, player.X);
                 Assert.InRange(player.Y, -5.2f, -5f);
                 Assert.True(MasterAudio.Played.Contains("Pit Music") || MasterAudio.Played.Contains("Gag Music"));
                 Assert.False(TimeController.Instance.Paused);
@@ -53,15 +53,15 @@ namespace WelneDor.BitPit.Tests
             using (Game game = QuietPit())
             {
                 game.Do("down D", "wait 0.5", "up D");
-                Assert.Equal(-2.5f, Player.X, 1);
+                Assert.Equal(0.5f, Player.X, 1);
                 game.Do("down Space", "wait 0.2");
                 Assert.Equal(-3f, Player.Y, 1);
                 game.Do("up Space", "wait 0.5");
                 Assert.Equal(-5f, Player.Y);
 
-                Drop<NormalBlock>(-0.5f, -3f);
+                Drop<NormalBlock>(2.5f, -3f);
                 game.Do("wait 1", "down RightArrow", "wait 1");
-                Assert.InRange(Player.X, -2f, -1.5f);
+                Assert.InRange(Player.X, 1f, 1.6f);
                 game.Do("down UpArrow", "wait 0.15", "up RightArrow", "wait 0.1", "up UpArrow", "wait 0.5");
                 Assert.Equal(-4f, Player.Y);
             }
@@ -76,13 +76,16 @@ namespace WelneDor.BitPit.Tests
                 Assert.Equal("Pit", Engine.ActiveScene);
                 Spawner.Instance.StartTime = 1000f;
                 JoinedPlayer joined = Assert.Single(MasterController.JoinedPlayers);
-                Assert.Equal(-7.5f + 5 * joined.Slot, Player.X);
+                Assert.Equal(-4.5f + 3 * joined.Slot, Player.X);
                 Assert.Equal("Player " + (joined.Visual + 1), Player.name);
                 float x = Player.X;
                 game.Do("down D", "wait 0.3", "up D");
                 Assert.Equal(x, Player.X);
                 game.Do("pad 1 down DPadRight", "wait 0.1", "pad 1 up DPadRight");
                 Assert.Equal(x + 1f, Player.X, 1);
+                game.Do("pad 1 down DPadRight", "wait 1.6", "unplug 1", "wait 0.1");
+                Assert.Empty(PitController.Instance.Players);
+                Assert.Empty(MasterController.JoinedPlayers);
             }
         }
 
@@ -141,7 +144,7 @@ namespace WelneDor.BitPit.Tests
         {
             using (Game game = QuietPit())
             {
-                Drop<NormalBlock>(-7.5f, 0f);
+                Drop<NormalBlock>(-4.5f, 0f);
                 game.Do("wait 1.2");
                 Assert.Empty(PitController.Instance.Players);
                 Assert.Contains("Explosion", Engine.Objects.Where(o => o.activeSelf).Select(o => o.name));
@@ -177,9 +180,9 @@ namespace WelneDor.BitPit.Tests
         {
             using (Game game = QuietPit())
             {
-                Block near = Drop<NormalBlock>(-5.5f, -3f);
-                Block far = Drop<NormalBlock>(-4.5f, -3f);
-                BombBlock bomb = Drop<BombBlock>(-6.5f, -3f);
+                Block near = Drop<NormalBlock>(-2.5f, -3f);
+                Block far = Drop<NormalBlock>(-1.5f, -3f);
+                BombBlock bomb = Drop<BombBlock>(-3.5f, -3f);
                 game.Do("wait 1.5");
                 Assert.Contains("Bomb Trigger", MasterAudio.Played);
                 Assert.True((float)bomb.Anim.Parameters["Speed"] > 1.5f);
@@ -214,7 +217,7 @@ namespace WelneDor.BitPit.Tests
         {
             using (Game game = QuietPit())
             {
-                Drop<OrbitBlock>(-8.5f, -3f);
+                Drop<OrbitBlock>(-5.5f, -3f);
                 game.Do("wait 1.5");
                 Assert.NotNull(Player);
                 game.Do("down D", "wait 0.3", "up D", "down A", "wait 0.5", "up A", "wait 0.1");
@@ -227,7 +230,7 @@ namespace WelneDor.BitPit.Tests
         {
             using (Game game = QuietPit())
             {
-                Drop<SpikeBlock>(-5.5f, -3f);
+                Drop<SpikeBlock>(-2.5f, -3f);
                 game.Do("wait 1.5", "down D", "wait 1");
                 Assert.NotNull(Player);
                 game.Do("down W", "wait 0.3", "up W", "wait 0.5");
@@ -263,7 +266,7 @@ namespace WelneDor.BitPit.Tests
         {
             using (Game game = QuietPit())
             {
-                foreach (GameObject floor in Engine.Objects.Where(o => o.GetComponent<StartingBlock>() != null && o.transform.position.x == -7.5f))
+                foreach (GameObject floor in Engine.Objects.Where(o => o.GetComponent<StartingBlock>() != null && o.transform.position.x == -4.5f))
                     Object.Destroy(floor);
                 game.Do("wait 2");
                 Assert.Empty(PitController.Instance.Players);
@@ -271,7 +274,7 @@ namespace WelneDor.BitPit.Tests
             }
             using (Game game = QuietPit())
             {
-                game.Do("down A", "wait 0.2");
+                game.Do("down A", "wait 0.5");
                 Assert.NotNull(Player);
                 game.Do("wait 0.2", "up A");
                 Assert.Empty(PitController.Instance.Players);
@@ -310,7 +313,7 @@ namespace WelneDor.BitPit.Tests
             File.WriteAllText(prefs, "V2 Ran\t1\nHighscore\t5\nGames Played\t1\n");
             using (Game game = QuietPit(prefs))
             {
-                Drop<NormalBlock>(-7.5f, 0f);
+                Drop<NormalBlock>(-4.5f, 0f);
                 game.Do("wait 3", "press X", "wait 0.1");
                 Assert.Equal("Score", Game.Text("Title"));
                 Assert.Equal("0", Game.Text("Final Score"));
@@ -320,7 +323,7 @@ namespace WelneDor.BitPit.Tests
             }
             using (Game game = QuietPit(prefs))
             {
-                Drop<NormalBlock>(-7.5f, 0f);
+                Drop<NormalBlock>(-4.5f, 0f);
                 MasterController.Score = 7;
                 game.Do("wait 1.5");
                 Assert.Equal("New Hi-Score!", Game.Text("Title"));
@@ -345,12 +348,13 @@ namespace WelneDor.BitPit.Tests
                 Assert.True(Game.One("Pause Panel").activeSelf);
                 game.Do("press Escape", "wait 0.1");
                 Assert.Equal(1f, Time.timeScale);
-                game.Do("down Backspace", "wait 2.1", "up Backspace", "wait 0.6");
+                game.Do("press Escape", "down Backspace", "wait 2.1", "up Backspace", "wait 0.6");
                 Assert.Equal("Main Menu", Engine.ActiveScene);
+                Assert.Equal(1f, Time.timeScale);
             }
             using (Game game = QuietPit().Do("wait 2.6"))
             {
-                Drop<NormalBlock>(-7.5f, 0f);
+                Drop<NormalBlock>(-4.5f, 0f);
                 game.Do("wait 3", "press Escape");
                 Assert.False(TimeController.Instance.Paused);
                 game.Do("down Return", "wait 0.9");
