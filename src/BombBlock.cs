@@ -106,7 +106,7 @@ namespace WelneDor.BitPit
                     {
                         var b = i.GetComponent<Block>();
 
-                        if (b)
+                        if (b && b != this)
                         {
                             b.Kill(gameObject);
                             // Each block caught adds 5, so three blocks give a bonus of 15.

@@ -157,6 +157,7 @@ namespace WelneDor.BitPit
 			else
 			{
                 pos = start;
+                s = Vector3.zero;
 			}
 
             rotTimer = Mathf.Max(0, rotTimer - Time.deltaTime);

@@ -25,6 +25,7 @@ namespace WelneDor.BitPit
             {
                 Credits.text = www.text;
             }
+            www.Dispose();
         }
 
         private void Update()

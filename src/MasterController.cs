@@ -190,6 +190,7 @@ namespace WelneDor.BitPit
                     jp.Controls.Destroy();
                     availableSlots.Add(jp.Slot);
                     availableVisuals.Add(jp.Visual);
+                    JoinedPlayersArray[jp.Slot] = null;
                     slot = jp.Slot;
                 }
             }

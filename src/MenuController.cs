@@ -163,6 +163,7 @@ namespace WelneDor.BitPit
 
         private IEnumerator QuitGame()
         {
+            quitTimer = 0f;
             CurtainAnimator.SetTrigger("Fade Out");
             MasterAudio.FadeOutAllOfSound(MenuMusic, 0.25f);
             yield return new WaitForSeconds(0.5f);

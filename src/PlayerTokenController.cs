@@ -21,6 +21,11 @@ namespace WelneDor.BitPit
 
 		void OnDestroy()
 		{
+			if(MasterController.Instance != null)
+			{
+				MasterController.Instance.PlayerJoined -= PlayerJoined;
+				MasterController.Instance.PlayerUnjoined -= PlayerUnjoined;
+			}
 		}
 
 		private void PlayerJoined(int slot)

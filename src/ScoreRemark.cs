@@ -67,6 +67,7 @@ namespace WelneDor.BitPit
                     }
                 }
             }
+            www.Dispose();
 
             // The first Pair in list order with remarks and Score >= value wins, so keep it
             // ascending: with 10 and 50, a value of 30 picks 50. No match leaves the text

@@ -195,7 +195,7 @@ namespace WelneDor.BitPit
 					}
 					while(i < MasterController.PitWidth && (Physics2D.OverlapCircle(spawnPoint, 0.48f) != null || Physics2D.RaycastAll(spawnPoint, Vector2.down, 100f, Blocks).Length >= ColumnLimit));
 
-					if(i < 1000)
+					if(i < MasterController.PitWidth)
 					{
 						var spawned = PathologicalGames.PoolManager.Pools["Blocks"].Spawn(ChooseBlock(), spawnPoint, Quaternion.identity);
 						var mover = spawned.GetComponent<BlockMover>();

@@ -61,6 +61,7 @@ namespace WelneDor.BitPit.Tests
 
                 game.Do("press C", "wait 0.5");
                 Assert.Empty(MasterController.JoinedPlayers);
+                Assert.Null(MasterController.JoinedPlayersArray[player.Slot]);
                 Assert.False(token.transform.Find("Visual").gameObject.activeSelf);
                 Assert.Contains("Explosion", MasterAudio.Played);
                 game.Do("wait 2");

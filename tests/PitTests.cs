@@ -109,6 +109,15 @@ namespace WelneDor.BitPit.Tests
                 Assert.All(Spawner.Instance.SpawnedBlocks, b => Assert.IsType<NormalBlock>(b));
                 Assert.True(Spawner.Instance.SpawnedBlocks.Last().GetComponent<BlockMover>().Speed > 4f);
             }
+            using (Game game = new Game("Pit"))
+            {
+                // The starting row fills every column to a limit of one, so no single block has room.
+                Spawner.Instance.ColumnLimit = 1;
+                Spawner.Instance.WaveInterval = new Vector2(100f, 100f);
+                Base.Instance.SinkSpeeds = new Vector2[0];
+                game.Do("wait 5");
+                Assert.Empty(Spawner.Instance.SpawnedBlocks);
+            }
         }
 
         [Fact]
@@ -192,8 +201,8 @@ namespace WelneDor.BitPit.Tests
                 Assert.True(far.gameObject.activeSelf);
                 Assert.Empty(PitController.Instance.Players);
                 Assert.Equal(27, Engine.Objects.Count(o => o.GetComponent<StartingBlock>() != null));
-                // The bomb's 3, the caught block's 1, then 3 more with 5 for each of the five blocks caught.
-                Assert.Equal(32, MasterController.Score);
+                // The bomb's 3, the caught block's 1, then 3 more with 5 for each of the four blocks caught.
+                Assert.Equal(27, MasterController.Score);
             }
         }
 

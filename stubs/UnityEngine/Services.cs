@@ -150,14 +150,15 @@ namespace UnityEngine
     }
 
     /// <summary>Reads file:// addresses and downloads http:// ones in the background; error is set on failure.</summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         private readonly Task<string> download;
+        private readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
         public WWW(string url)
         {
             if (!url.StartsWith("file://"))
-                download = new HttpClient { Timeout = TimeSpan.FromSeconds(10) }.GetStringAsync(url);
+                download = client.GetStringAsync(url);
             else
             {
                 // A local file is read at once.
@@ -178,6 +179,11 @@ namespace UnityEngine
         public string error
         {
             get { return download.IsFaulted ? download.Exception.GetBaseException().Message : null; }
+        }
+
+        public void Dispose()
+        {
+            client.Dispose();
         }
     }
 
