@@ -62,11 +62,9 @@ namespace WelneDor.BitPit
 				// Every collider on the starting line must carry a Block, or GetComponent returns
 				// null and Kill throws.
 				var os = Physics2D.LinecastAll(new Vector2(-16.5f, start.y), new Vector2(16.5f, start.y));
-				var hg = 0;
 				foreach(var i in os)
 				{
 					var b = i.collider.GetComponent<Block>();
-					hg += b.Score;
 					// Passing this object as source lets blocks die without effects or explosions.
 					b.Kill(gameObject);
 				}

@@ -98,8 +98,7 @@ namespace WelneDor.BitPit
                 	// Shrinking by 0.1 keeps the area from catching neighbours that only touch its
                 	// edge; with Range 3 it is a 2.9 square.
                 	float range = Range - 0.1f;
-                    float otherlen = range;
-                    var hit = Physics2D.OverlapAreaAll(new Vector2(X - range / 2, Y + otherlen / 2), new Vector2(X + range / 2, Y - otherlen / 2));
+                    var hit = Physics2D.OverlapAreaAll(new Vector2(X - range / 2, Y + range / 2), new Vector2(X + range / 2, Y - range / 2));
                     int bonus = 0;
 
                     foreach (var i in hit)

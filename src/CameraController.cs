@@ -45,9 +45,6 @@ namespace WelneDor.BitPit
 
 		private Vector3 pos { get { return transform.position; } set { transform.position = value; } }
 
-        private static bool init;
-        private float h;
-
         public float spp;
 
         private void RandomizeHue()
@@ -80,7 +77,7 @@ namespace WelneDor.BitPit
             while (true)
             {
                 float targetaspect = Instance.TargetWidth / Instance.TargetHeight;
-                float windowaspect = (float)Screen.width / (float)Screen.height;
+                float windowaspect = (float)Screen.width / Screen.height;
                 float scaleheight = windowaspect / targetaspect;
 
                 Rect rect = Instance.MainCamera.rect;
@@ -110,11 +107,6 @@ namespace WelneDor.BitPit
         private void Awake()
 		{
 			Instance = this;
-
-            if (!init)
-            {
-                init = true;
-            }
 
             start = pos;
             StartCoroutine(SetTargetAspect());

@@ -46,7 +46,6 @@ namespace WelneDor.BitPit
         public string PlaySound;
 
         private float blockTimer;
-        private float jbt;
         private float quitTimer;
         private float playTimer;
 

@@ -55,7 +55,7 @@ namespace WelneDor.BitPit
                 // Get if the player is fullscreen, false if not and true if so (is 1 by default)
                 if (!PlayerPrefs.HasKey("Is Fullscreen"))
                     PlayerPrefs.SetInt("Is Fullscreen", 1);
-                IsFullscreen = PlayerPrefs.GetInt("Is Fullscreen") == 1 ? true : false;
+                IsFullscreen = PlayerPrefs.GetInt("Is Fullscreen") == 1;
 
                 // Apply fullscreen value
                 Screen.fullScreen = IsFullscreen;

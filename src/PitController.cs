@@ -92,7 +92,7 @@ namespace WelneDor.BitPit
             {
                 // Visual indexes PlayerPrefabs and Slot indexes PlayerSpawns, so both need an
                 // entry for every value from 0 to 3.
-                Player p = Instantiate(PlayerPrefabs[jp.Visual], PlayerSpawns[jp.Slot].position, Quaternion.identity) as Player;
+                Player p = Instantiate(PlayerPrefabs[jp.Visual], PlayerSpawns[jp.Slot].position, Quaternion.identity);
                 p.Driver = jp;
                 Players.Add(p);
             }

@@ -71,7 +71,7 @@ namespace WelneDor.BitPit
 		private float randX
 		{
 			// One unit right of the left wall, plus a random offset from 0 up to PitWidth.
-			get { return (float)PitController.Instance.LeftWall.position.x + UnityEngine.Random.Range(0, MasterController.PitWidth) + 1f; }
+			get { return PitController.Instance.LeftWall.position.x + UnityEngine.Random.Range(0, MasterController.PitWidth) + 1f; }
 		}
 
 		/// <summary>
@@ -149,7 +149,7 @@ namespace WelneDor.BitPit
 						
 						// The wave starts beside the left or right wall and steps one unit per
 						// block toward the other side.
-						lastWaveBlock = waveDir ? (float)PitWalls.Instance.LeftWall.position.x + 1f : (float)PitWalls.Instance.RightWall.position.x - 1f;
+						lastWaveBlock = waveDir ? PitWalls.Instance.LeftWall.position.x + 1f : PitWalls.Instance.RightWall.position.x - 1f;
 						waveBlocksSpawned = 0;
 					}
 					
