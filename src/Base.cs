@@ -29,7 +29,7 @@ namespace WelneDor.BitPit
 
 		private void Update()
 		{
-			float val = 0;
+			float sinkSpeed = 0;
 
 			// SinkSpeeds must be sorted by ascending score threshold (x); the first threshold at
 			// or above the score wins, and past the last one the speed is zero.
@@ -37,7 +37,7 @@ namespace WelneDor.BitPit
 			{
 				if(MasterController.Score <= i.x)
 				{
-					val = i.y;
+					sinkSpeed = i.y;
 					break;
 				}
 			}
@@ -50,19 +50,19 @@ namespace WelneDor.BitPit
             float blocksmod = Mathf.Lerp(BlockCountMod.x, BlockCountMod.y, (float)Spawner.Instance.SpawnedBlocks.Count / (MasterController.PitWidth * (Spawner.Instance.ColumnLimit - 1)));
             BlocksMod = blocksmod;
 
-			val *= widthmod;
-			val *= blocksmod;
+			sinkSpeed *= widthmod;
+			sinkSpeed *= blocksmod;
 
 			// t is the progress of one unit's descent, clamped so that reaching exactly 1 is
 			// detectable.
-			t = Mathf.Min(1, t + val * Time.deltaTime);
+			t = Mathf.Min(1, t + sinkSpeed * Time.deltaTime);
 
 			if(t == 1)
 			{
 				// Every collider on the starting line must carry a Block, or GetComponent returns
 				// null and Kill throws.
-				var os = Physics2D.LinecastAll(new Vector2(-16.5f, start.y), new Vector2(16.5f, start.y));
-				foreach(var i in os)
+				var hits = Physics2D.LinecastAll(new Vector2(-16.5f, start.y), new Vector2(16.5f, start.y));
+				foreach(var i in hits)
 				{
 					var b = i.collider.GetComponent<Block>();
 					// Passing this object as source lets blocks die without effects or explosions.

@@ -40,8 +40,8 @@ namespace WelneDor.BitPit
         private float rotTarget;
         private float rotVel;
         private Vector3 start;
-        private Vector3 s;
-		private float t;
+        private Vector3 shakeAmplitude;
+		private float shakeTime;
 
 		private Vector3 pos { get { return transform.position; } set { transform.position = value; } }
 
@@ -59,8 +59,8 @@ namespace WelneDor.BitPit
         /// </summary>
         public static void Shake(Vector3 s, float t = 1f)
 		{
-			Instance.s = Vector3.Max(Instance.s, s);
-			Instance.t = Mathf.Max(Instance.t, t);
+			Instance.shakeAmplitude = Vector3.Max(Instance.shakeAmplitude, s);
+			Instance.shakeTime = Mathf.Max(Instance.shakeTime, t);
 		}
 
         public static void SetHue()
@@ -137,19 +137,19 @@ namespace WelneDor.BitPit
             }
 
 			// Unscaled time lets shakes finish while the game is paused or slowed.
-			t = Mathf.Max(0, t - Time.unscaledDeltaTime);
+			shakeTime = Mathf.Max(0, shakeTime - Time.unscaledDeltaTime);
 
-			if(t > 0)
+			if(shakeTime > 0)
             {
-				// Amplitude fades out over the final second as t drops below 1.
-				pos = start + new Vector3(Random.Range(-s.x, s.x),
-                                          Random.Range(-s.y, s.y),
-                                          Random.Range(-s.z, s.z)) * Mathf.Clamp01(t);
+				// Amplitude fades out over the final second as shakeTime drops below 1.
+				pos = start + new Vector3(Random.Range(-shakeAmplitude.x, shakeAmplitude.x),
+                                          Random.Range(-shakeAmplitude.y, shakeAmplitude.y),
+                                          Random.Range(-shakeAmplitude.z, shakeAmplitude.z)) * Mathf.Clamp01(shakeTime);
             }
 			else
 			{
                 pos = start;
-                s = Vector3.zero;
+                shakeAmplitude = Vector3.zero;
 			}
 
             rotTimer = Mathf.Max(0, rotTimer - Time.deltaTime);

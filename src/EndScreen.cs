@@ -24,7 +24,7 @@ namespace WelneDor.BitPit
         public bool deletekey;
 
         private bool voted;
-        private bool y;
+        private bool yes;
 
         private void Start()
         {
@@ -57,12 +57,12 @@ namespace WelneDor.BitPit
                 if(InputController.GlobalControls.Join.WasPressed)
                 {
                     voted = true;
-                    y = true;
+                    yes = true;
                 }
                 else if(InputController.GlobalControls.Unjoin.WasPressed)
                 {
                     voted = true;
-                    y = false;
+                    yes = false;
                 }
 
                 if(voted)
@@ -72,12 +72,12 @@ namespace WelneDor.BitPit
 
                     Analytics.CustomEvent("Vote", new Dictionary<string, object>
                     {
-                        {"Answer", y}
+                        {"Answer", yes}
                     });
 
                     Question.gameObject.SetActive(false);
-                    ThankYou.gameObject.SetActive(y);
-                    FuckYou.gameObject.SetActive(!y);
+                    ThankYou.gameObject.SetActive(yes);
+                    FuckYou.gameObject.SetActive(!yes);
                 }
             }
         }

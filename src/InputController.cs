@@ -73,11 +73,11 @@ namespace WelneDor.BitPit
         public int Visual;
 
         // Constructor.
-        public JoinedPlayer(PlayerControls c, int s, int v)
+        public JoinedPlayer(PlayerControls controls, int slot, int visual)
         {
-            Controls = c;
-            Slot = s;
-            Visual = v;
+            Controls = controls;
+            Slot = slot;
+            Visual = visual;
         }
     }
 }

@@ -211,9 +211,9 @@ namespace WelneDor.BitPit
                 {
                     // If we pressed a keyboard button then we want the keyboard mode
                     // If we pressed a gamepad button we want the controller mode
-                    bool m = InputController.GlobalControls.LastInputType == BindingSourceType.KeyBindingSource;
+                    bool keyboard = InputController.GlobalControls.LastInputType == BindingSourceType.KeyBindingSource;
                     // This allows at most one keyboard player and one player per gamepad.
-                    if ((m && !KeyboardJoined()) || (!m && !GamepadJoined(InputManager.ActiveDevice)))
+                    if ((keyboard && !KeyboardJoined()) || (!keyboard && !GamepadJoined(InputManager.ActiveDevice)))
                     {
                         // Assign a random slot
                         int r = UnityEngine.Random.Range(0, availableSlots.Count);
@@ -227,7 +227,7 @@ namespace WelneDor.BitPit
     
                         // Create the controls
                         PlayerControls pc = null;
-                        if (m)
+                        if (keyboard)
                             pc = new PlayerControls();
                         else
                             pc = new PlayerControls(InputManager.ActiveDevice);

@@ -118,7 +118,7 @@ namespace WelneDor.BitPit
             bool fs = Input.GetKeyDown(KeyCode.Alpha7);
             bool vsync = Input.GetKeyDown(KeyCode.Alpha8);
             // Keys 1 to 9 are SFX -/+, music -/+, resolution -/+, fullscreen, VSync, low graphics.
-            bool l = Input.GetKeyDown(KeyCode.Alpha9);
+            bool lowGraphics = Input.GetKeyDown(KeyCode.Alpha9);
 
             // Change resolution
             if ((resPlus && ResolutionIndex < Resolutions.Length - 1) || (resMinus && ResolutionIndex > 0))
@@ -178,7 +178,7 @@ namespace WelneDor.BitPit
             MasterAudio.SetBusVolumeByName("Music", MusicVolume);
 
             // Toggle low graphics
-            if (l)
+            if (lowGraphics)
             {
                 // Toggles between levels 2 and 3; any other saved value becomes 2.
                 QualityLevel = QualityLevel == 2 ? 3 : 2;

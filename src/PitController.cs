@@ -46,10 +46,10 @@ namespace WelneDor.BitPit
 
             // Apply multiply by seconds passed' length
             // Example: 40 seconds have passed. +11 for killing an orbit asteroid, 11 * 40.ToString().Length = +22
-            int i = secondsPassed.ToString().Length;
+            int multiplier = secondsPassed.ToString().Length;
 
             // Add to score
-            MasterController.Score += score * i;
+            MasterController.Score += score * multiplier;
 
             // Get a random location for the particle
             float x = Random.Range(LeftWall.position.x + 1f, RightWall.position.x - 1f);
@@ -59,7 +59,7 @@ namespace WelneDor.BitPit
             ScoreParticle sp = PoolManager.Pools["Other"].Spawn(ScoreParticlePrefab, new Vector2(x, y), Quaternion.identity).GetComponent<ScoreParticle>();
 
             // Set the particle text
-            sp.Text.text = "+" + (score * i);
+            sp.Text.text = "+" + (score * multiplier);
 
             // Update the scale
             sp.Text.transform.localScale = Vector3.one * score.ToString().Length;

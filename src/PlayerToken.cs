@@ -29,7 +29,7 @@ namespace WelneDor.BitPit
 		private Vector2 blockStart;
 		private SpriteRenderer sr;
 		private Color original;
-		private float t;
+		private float flashTimer;
 		private bool flash;
 		
 		private void Start()
@@ -107,13 +107,13 @@ namespace WelneDor.BitPit
 
 			if(flash)
 			{
-				// Uses unscaled time so flashing keeps pace during pause or slow motion. With t at
-				// 0, the first toggle happens immediately.
-				t = Mathf.Max(0f, t - Time.unscaledDeltaTime);
-				if(t == 0f)
+				// Uses unscaled time so flashing keeps pace during pause or slow motion. With flashTimer
+				// at 0, the first toggle happens immediately.
+				flashTimer = Mathf.Max(0f, flashTimer - Time.unscaledDeltaTime);
+				if(flashTimer == 0f)
 				{
 					sr.color = sr.color == FlashColor ? original : FlashColor;
-					t = FlashInterval;
+					flashTimer = FlashInterval;
 				}
 			}
 		}
