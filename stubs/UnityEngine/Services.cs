@@ -153,12 +153,15 @@ namespace UnityEngine
     public class WWW : IDisposable
     {
         private readonly Task<string> download;
-        private readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+        private readonly HttpClient client;
 
         public WWW(string url)
         {
             if (!url.StartsWith("file://"))
+            {
+                client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
                 download = client.GetStringAsync(url);
+            }
             else
             {
                 // A local file is read at once.
@@ -183,7 +186,8 @@ namespace UnityEngine
 
         public void Dispose()
         {
-            client.Dispose();
+            if (client != null)
+                client.Dispose();
         }
     }
 
